@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class Arrow2D : MonoBehaviour
+{
+	public Transform target;
+	private Transform pCamera;
+
+	private void OnEnable()
+	{
+		pCamera = Camera.main.transform;
+	}
+
+	private void Update()
+	{
+		if (!(target == null))
+		{
+			Vector3 forward = pCamera.forward;
+			Vector3 vector = target.position - pCamera.position;
+			// Both headings are in degrees on the ground plane, measured from +X. DeltaAngle gives
+			// the signed difference in the range -180 to 180. With the camera looking along +X and
+			// the target along +Z, the arrow turns 90.
+			float z = Mathf.DeltaAngle(57.29578f * Mathf.Atan2(forward.z, forward.x), 57.29578f * Mathf.Atan2(vector.z, vector.x));
+			base.transform.localEulerAngles = new Vector3(0f, 0f, z);
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+
+/// <summary>
+/// Drifts the object at a constant speed toward random points on a sphere of moveRadius around its
+/// starting position.
+/// </summary>
+public class CameraShake : MonoBehaviour
+{
+	[SerializeField]
+	private float moveSpeed = 0.02f;
+	[SerializeField]
+	private float moveRadius = 0.5f;
+	private Vector3 originalPos;
+	private Vector3 newPos;
+
+	private void Start()
+	{
+		originalPos = base.transform.position;
+		newPos = base.transform.position;
+	}
+
+	private void Update()
+	{
+		// A new target is picked once the remaining distance fits in one frame's step, so the
+		// object never oscillates around the target.
+		if (Vector3.Distance(base.transform.position, newPos) <= moveSpeed * Time.deltaTime)
+		{
+			newPos = originalPos + Random.onUnitSphere * moveRadius;
+		}
+		base.transform.position += (newPos - base.transform.position).normalized * Time.deltaTime * moveSpeed;
+	}
+}

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+/// <summary>
+/// Global string-keyed events. It is static, so listeners remain registered across scene loads
+/// until they are removed.
+/// </summary>
+public static class EventManager
+{
+	private static readonly Dictionary<string, UnityEvent> eventDictionary = new Dictionary<string, UnityEvent>();
+
+	public static void StartListening(string eventName, UnityAction listener)
+	{
+		if (eventDictionary.TryGetValue(eventName, out var value))
+		{
+			value.AddListener(listener);
+			return;
+		}
+		value = new UnityEvent();
+		value.AddListener(listener);
+		eventDictionary.Add(eventName, value);
+	}
+
+	public static void StopListening(string eventName, UnityAction listener)
+	{
+		if (eventDictionary.TryGetValue(eventName, out var value))
+		{
+			// Stopping an unknown event does nothing. The emptied UnityEvent stays in the
+			// dictionary.
+			value.RemoveListener(listener);
+		}
+	}
+
+	public static void TriggerEvent(string eventName)
+	{
+		// Triggering an event that has no listeners does nothing.
+		if (eventDictionary.TryGetValue(eventName, out var value))
+		{
+			value.Invoke();
+		}
+	}
+
+	public static void RemoveAllListeners()
+	{
+		// Drops the events themselves, so any StartListening afterwards creates them again.
+		eventDictionary.Clear();
+	}
+}
