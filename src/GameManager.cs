@@ -516,7 +516,7 @@ public class GameManager : MonoBehaviour
         SetPause(true);
         winPanel.SetActive(true);
         //Начисляем деньги
-        int reward = ((int)(Vector3.Distance(pickPointTransform.position, dropPointTransform.position) * 50 / tripRangeMin)) + 50 * PlayerPrefs.GetInt("Upgrade " + PlayerPrefs.GetInt("CurrentTaxiIndex", 0) + " 3", 0);
+        int reward = ((int)(Vector3.Distance(pickPointTransform.position, dropPointTransform.position) * 50 / tripRangeMin)) + 50 * PlayerPrefs.GetInt("Upgrade " + PlayerPrefs.GetInt("TaxiIndex", 0) + " 3", 0);
         winText.text = "Your reward: " + reward;
         Money += reward;
         AudioManager.PlayMusic("Menu", 0.5f);

@@ -1,1 +1,3 @@
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+global using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
