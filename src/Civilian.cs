@@ -144,7 +144,7 @@ public class Civilian : MonoBehaviour
 			{
 				// The pedestrian is placed 0.5 units beyond the taxi's surface, on the destination
 				// side, at the destination's height.
-				transform.position = raycastHit.point - ray.direction * 0.5f;
+				transform.position = raycastHit.point + ray.direction * 0.5f;
 				transform.position = new Vector3(transform.position.x, position.y, transform.position.z);
 				break;
 			}
