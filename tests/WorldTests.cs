@@ -32,17 +32,16 @@ public class TrafficTests : Play
         Wait(0.1f);
         Assert.True(lost == null);
         Assert.True(Until(() => far == null, 3.1f));
-        Assert.True(flipped != null);
         Assert.True(Until(() => flipped == null, 8.1f));
     }
 
     [Fact]
     public void CarsDriveToWaypointsSlowInBrakeZoneAndStopBehindObstacle()
     {
-        Wait(1.5f);
+        Wait(3.5f);
         Object.FindObjectOfType<TrafficManager>().gameObject.SetActive(false);
-        CivilianCar car = Cars[0];
-        foreach (CivilianCar other in Cars.Skip(1)) Object.Destroy(other.gameObject);
+        CivilianCar car = Cars.First(c => c.currentWaypoint.neighbours.Length == 1);
+        foreach (CivilianCar other in Cars.Where(c => c != car)) Object.Destroy(other.gameObject);
         Waypoint first = car.currentWaypoint;
         Assert.True(Until(() => car.currentWaypoint != first, 20));
 

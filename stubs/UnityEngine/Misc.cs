@@ -55,7 +55,7 @@ namespace UnityEngine
         public float length { get; internal set; }
     }
 
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Logarithmic, Linear }
 
     public class AudioSource : Behaviour
     {
