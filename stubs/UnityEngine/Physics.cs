@@ -39,11 +39,21 @@ namespace UnityEngine
         public Vector3 center;
         public Vector3 size = new Vector3(1, 1, 1);
 
-        internal Vector3 Min => transform.TransformPoint(center) - size * 0.5f;
-        internal Vector3 Max => transform.TransformPoint(center) + size * 0.5f;
+        /// <summary>The box along the world axes.</summary>
+        internal (Vector3 min, Vector3 max) Bounds
+        {
+            get
+            {
+                Vector3 c = transform.TransformPoint(center);
+                return (c - size * 0.5f, c + size * 0.5f);
+            }
+        }
 
-        internal bool Contains(Vector3 p) =>
-            p.x >= Min.x && p.x <= Max.x && p.y >= Min.y && p.y <= Max.y && p.z >= Min.z && p.z <= Max.z;
+        internal bool Contains(Vector3 p)
+        {
+            var (min, max) = Bounds;
+            return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
+        }
     }
 
     public class WheelCollider : Collider
@@ -86,9 +96,10 @@ namespace UnityEngine
             foreach (BoxCollider box in Boxes().Where(b => !b.isTrigger && !b.Contains(origin)))
             {
                 float near = 0f, far = maxDistance;
-                if (Slab(origin.x, d.x, box.Min.x, box.Max.x, ref near, ref far)
-                    && Slab(origin.y, d.y, box.Min.y, box.Max.y, ref near, ref far)
-                    && Slab(origin.z, d.z, box.Min.z, box.Max.z, ref near, ref far))
+                var (min, max) = box.Bounds;
+                if (Slab(origin.x, d.x, min.x, max.x, ref near, ref far)
+                    && Slab(origin.y, d.y, min.y, max.y, ref near, ref far)
+                    && Slab(origin.z, d.z, min.z, max.z, ref near, ref far))
                 {
                     hits.Add(new RaycastHit { point = origin + d * near, distance = near, transform = box.transform });
                 }
@@ -149,8 +160,12 @@ namespace UnityEngine
             body.velocity = t.forward * v;
         }
 
-        private static bool Overlap(BoxCollider a, BoxCollider b) =>
-            a.Min.x <= b.Max.x && a.Max.x >= b.Min.x && a.Min.y <= b.Max.y && a.Max.y >= b.Min.y && a.Min.z <= b.Max.z && a.Max.z >= b.Min.z;
+        private static bool Overlap(BoxCollider a, BoxCollider b)
+        {
+            var (aMin, aMax) = a.Bounds;
+            var (bMin, bMax) = b.Bounds;
+            return aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z;
+        }
 
         private static void Notify((BoxCollider a, BoxCollider b) pair, string message)
         {
