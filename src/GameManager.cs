@@ -205,10 +205,15 @@ public class GameManager : MonoBehaviour
         EnableTaxiModel(false);
         Storage.Instance.UpdateShop();
 
-        // A pending order timer would otherwise fire while the game sits in the shop.
+        // Pending order and confirmation timers are stopped; leaving the shop reruns the state's
+        // start, which begins new ones.
         if (waitingOrderCoroutine != null)
         {
             StopCoroutine(waitingOrderCoroutine);
+        }
+        if (waitingConfirmationCoroutine != null)
+        {
+            StopCoroutine(waitingConfirmationCoroutine);
         }
         // Time.timeScale 0 also freezes WaitForSeconds coroutines until the shop is left.
         SetPause(true);
@@ -268,6 +273,7 @@ public class GameManager : MonoBehaviour
 
         //Стрелка на точку
         arrow.gameObject.SetActive(false);
+        orderArrow.SetActive(false);
 
         AudioManager.PlayMusic("Game");
     }
@@ -300,13 +306,13 @@ public class GameManager : MonoBehaviour
         for (int i = 0; i < sortedPickupPoints.Count; i++)
         {
             // pointIndexRangeMin is the first point beyond nextClientRangeMin; pointIndexRangeMax
-            // becomes the last later point within nextClientRangeMax. Squared distances avoid
-            // square roots.
+            // becomes the last point from there on within nextClientRangeMax. Squared distances
+            // avoid square roots.
             if (pointIndexRangeMin < 0 && (sortedPickupPoints[i].position - currentTaxiGo.transform.position).sqrMagnitude > nextClientRangeMin * nextClientRangeMin)
             {
                 pointIndexRangeMin = i;
             }
-            else if (pointIndexRangeMin > -1 && (sortedPickupPoints[i].position - currentTaxiGo.transform.position).sqrMagnitude < nextClientRangeMax * nextClientRangeMax)
+            if (pointIndexRangeMin > -1 && (sortedPickupPoints[i].position - currentTaxiGo.transform.position).sqrMagnitude < nextClientRangeMax * nextClientRangeMax)
             {
                 pointIndexRangeMax = i;
             }
@@ -322,7 +328,7 @@ public class GameManager : MonoBehaviour
 
         //Получили диапазон индексов точек для назначения пассажира
         //Выбираем случайную точку для подбора пассажира
-        pickPointTransform = sortedPickupPoints[Random.Range(pointIndexRangeMin, pointIndexRangeMax)];
+        pickPointTransform = sortedPickupPoints[Random.Range(pointIndexRangeMin, pointIndexRangeMax + 1)];
 
         //Находим конечные точки
         sortedPickupPoints.Sort(new DistanceComparer(pickPointTransform.position));
@@ -334,7 +340,7 @@ public class GameManager : MonoBehaviour
             {
                 pointIndexRangeMin = i;
             }
-            else if (pointIndexRangeMin > -1 && (sortedPickupPoints[i].position - pickPointTransform.position).sqrMagnitude < tripRangeMax * tripRangeMax)
+            if (pointIndexRangeMin > -1 && (sortedPickupPoints[i].position - pickPointTransform.position).sqrMagnitude < tripRangeMax * tripRangeMax)
             {
                 pointIndexRangeMax = i;
             }
@@ -349,7 +355,7 @@ public class GameManager : MonoBehaviour
         }
         //Получили диапазон индексов точек для назначения пассажира
         //Выбираем случайную точку для назначения
-        dropPointTransform = sortedPickupPoints[Random.Range(pointIndexRangeMin, pointIndexRangeMax)];
+        dropPointTransform = sortedPickupPoints[Random.Range(pointIndexRangeMin, pointIndexRangeMax + 1)];
 
         AudioManager.PlaySound("GotOrder");
 
@@ -390,17 +396,21 @@ public class GameManager : MonoBehaviour
         }
 
         //генерируем клиентов: случайные мужчина или женщина
-        bool male = UnityEngine.Random.Range(0, 2) != 0;
-        // Prefabs 0-3 and 4-7 are the two genders, so civilianPrefabs needs at least eight
-        // entries; the second client is always the opposite of the first.
-        client1 = Instantiate(civilianPrefabs[male ? Random.Range(0, 4) : Random.Range(4, 8)], pickPointTransform.position, pickPointTransform.rotation);
-        client2 = Instantiate(civilianPrefabs[male ? Random.Range(4, 8) : Random.Range(0, 4)], dropPointTransform.position, dropPointTransform.rotation);
+        // Back from the shop, this trip's clients are already out.
+        if (client1 == null)
+        {
+            bool male = UnityEngine.Random.Range(0, 2) != 0;
+            // Prefabs 0-3 and 4-7 are the two genders, so civilianPrefabs needs at least eight
+            // entries; the second client is always the opposite of the first.
+            client1 = Instantiate(civilianPrefabs[male ? Random.Range(0, 4) : Random.Range(4, 8)], pickPointTransform.position, pickPointTransform.rotation);
+            client2 = Instantiate(civilianPrefabs[male ? Random.Range(4, 8) : Random.Range(0, 4)], dropPointTransform.position, dropPointTransform.rotation);
 
-        Instantiate(mapMarkPassenger).transform.SetParent(client1.transform, false);
-        Instantiate(mapMarkDestination).transform.SetParent(client2.transform, false);
+            Instantiate(mapMarkPassenger).transform.SetParent(client1.transform, false);
+            Instantiate(mapMarkDestination).transform.SetParent(client2.transform, false);
 
-        client1.GetComponentInChildren<Animator>().SetBool("Male", male);
-        client2.GetComponentInChildren<Animator>().SetBool("Male", !male);
+            client1.GetComponentInChildren<Animator>().SetBool("Male", male);
+            client2.GetComponentInChildren<Animator>().SetBool("Male", !male);
+        }
 
         pickPointTransform.gameObject.SetActive(true);
         // The marker effect is created once per point and reused on later trips.
@@ -487,6 +497,11 @@ public class GameManager : MonoBehaviour
     #region DropState
     private void OnDropStart()
     {
+        // Back from the shop, the drop point is already off and the drop under way.
+        if (!dropPointTransform.gameObject.activeSelf)
+        {
+            return;
+        }
         // The passenger reappears one unit to the right of the person at the destination, and the
         // two face each other.
         client1.transform.position = client2.transform.position + client2.transform.right;

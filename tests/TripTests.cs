@@ -49,6 +49,37 @@ public class TripTests : Play
     }
 
     [Fact]
+    public void ShopDuringTripResumesTheSameStep()
+    {
+        StartAndWaitOrder();
+        Wait(2);
+        Click("Shop");
+        Click("Return");
+        Click("Confirm");
+        Wait(9);
+        Assert.Equal(2, Clients.Length);
+        Assert.True(Shown("Arrow"));
+
+        Click("Shop");
+        Click("Return");
+        Assert.Equal(2, Clients.Length);
+
+        DriveTo(ArrowTarget);
+        Wait(0.1f);
+        int money = GameManager.Money;
+        DriveTo(ArrowTarget);
+        Wait(3);
+        Click("Shop");
+        Click("Return");
+        Wait(5);
+        Assert.True(Shown("Win Panel"));
+        int reward = GameManager.Money - money;
+        Click("OK");
+        Wait(3);
+        Assert.Equal(money + reward, GameManager.Money);
+    }
+
+    [Fact]
     public void UnconfirmedOrderLapsesAndConfirmWithoutOrderDoesNothing()
     {
         StartAndWaitOrder();
