@@ -12,7 +12,7 @@ public class Arrow2D : MonoBehaviour
 
 	private void Update()
 	{
-		if (!(target == null))
+		if (target != null)
 		{
 			Vector3 forward = pCamera.forward;
 			Vector3 vector = target.position - pCamera.position;
@@ -20,7 +20,7 @@ public class Arrow2D : MonoBehaviour
 			// the signed difference in the range -180 to 180. With the camera looking along +X and
 			// the target along +Z, the arrow turns 90.
 			float z = Mathf.DeltaAngle(57.29578f * Mathf.Atan2(forward.z, forward.x), 57.29578f * Mathf.Atan2(vector.z, vector.x));
-			base.transform.localEulerAngles = new Vector3(0f, 0f, z);
+			transform.localEulerAngles = new Vector3(0f, 0f, z);
 		}
 	}
 }

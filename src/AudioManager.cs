@@ -32,7 +32,7 @@ public class AudioManager : MonoBehaviour
 
 	private void Init()
 	{
-		musicSource = base.gameObject.AddComponent<AudioSource>();
+		musicSource = gameObject.AddComponent<AudioSource>();
 		musicSource.playOnAwake = false;
 		musicSource.loop = true;
 		// minDistance 2000 with linear rolloff keeps playback at full volume within 2000 units of
@@ -43,7 +43,7 @@ public class AudioManager : MonoBehaviour
 		audioSources = new AudioSource[3];
 		for (int i = 0; i < audioSources.Length; i++)
 		{
-			audioSources[i] = base.gameObject.AddComponent<AudioSource>();
+			audioSources[i] = gameObject.AddComponent<AudioSource>();
 			audioSources[i].playOnAwake = false;
 			audioSources[i].spatialBlend = 0f;
 			audioSources[i].maxDistance = 3000f;

@@ -44,7 +44,7 @@ public class BlinkUI : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		if (!isBlinking || !(nextToggleTime < Time.time))
+		if (!isBlinking || nextToggleTime >= Time.time)
 		{
 			return;
 		}

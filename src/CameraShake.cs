@@ -15,18 +15,18 @@ public class CameraShake : MonoBehaviour
 
 	private void Start()
 	{
-		originalPos = base.transform.position;
-		newPos = base.transform.position;
+		originalPos = transform.position;
+		newPos = transform.position;
 	}
 
 	private void Update()
 	{
 		// A new target is picked once the remaining distance fits in one frame's step, so the
 		// object never oscillates around the target.
-		if (Vector3.Distance(base.transform.position, newPos) <= moveSpeed * Time.deltaTime)
+		if (Vector3.Distance(transform.position, newPos) <= moveSpeed * Time.deltaTime)
 		{
 			newPos = originalPos + Random.onUnitSphere * moveRadius;
 		}
-		base.transform.position += (newPos - base.transform.position).normalized * Time.deltaTime * moveSpeed;
+		transform.position += (newPos - transform.position).normalized * Time.deltaTime * moveSpeed;
 	}
 }

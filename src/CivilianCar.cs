@@ -56,10 +56,10 @@ public class CivilianCar : MonoBehaviour
 		box = GetComponentInChildren<BoxCollider>();
 		castDelay = Random.Range(0.5f, 1.5f);
 		nextcastTime = Time.time + castDelay;
-		Transform transform = base.transform.Find("COM");
-		if (transform != null)
+		Transform com = transform.Find("COM");
+		if (com != null)
 		{
-			rb.centerOfMass = transform.localPosition;
+			rb.centerOfMass = com.localPosition;
 		}
 	}
 
@@ -71,11 +71,11 @@ public class CivilianCar : MonoBehaviour
 			Debug.LogError("ERROR", gameObject);
 			Debug.Break();
 		}
-		Vector3 forward = currentWaypoint.transform.position - base.transform.position;
+		Vector3 forward = currentWaypoint.transform.position - transform.position;
 		// The angle is unsigned and capped at maxSteering. The dot product with right gives it a
 		// sign, negative for a left turn.
-		float value = Mathf.Min(Vector3.Angle(base.transform.forward, forward), maxSteering);
-		if (Vector3.Dot(base.transform.right, forward) < 0f)
+		float value = Mathf.Min(Vector3.Angle(transform.forward, forward), maxSteering);
+		if (Vector3.Dot(transform.right, forward) < 0f)
 		{
 			value *= -1f;
 		}
@@ -158,12 +158,12 @@ public class CivilianCar : MonoBehaviour
 		// Casts only once per castDelay. The random delay of 0.5 to 1.5 seconds set in Start
 		// spreads the casts of different cars across frames. The flags keep their values until the
 		// next cast.
-		if (!(nextcastTime >= Time.time))
+		if (nextcastTime < Time.time)
 		{
 			nextcastTime = Time.time + castDelay;
 			inStopRange = false;
 			inDangerous = false;
-			if (Physics.Raycast(box.transform.TransformPoint(box.center), base.transform.forward, out var hitInfo, dangerousZoneRange))
+			if (Physics.Raycast(box.transform.TransformPoint(box.center), transform.forward, out var hitInfo, dangerousZoneRange))
 			{
 				if (hitInfo.distance < stopRange)
 				{

@@ -22,7 +22,7 @@ public class DistanceComparer : IComparer<Transform>
 		{
 			return 0;
 		}
-		if (!(num > num2))
+		if (num <= num2)
 		{
 			return -1;
 		}

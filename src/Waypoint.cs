@@ -22,7 +22,7 @@ public class Waypoint : MonoBehaviour
 		Waypoint[] array = neighbours;
 		foreach (Waypoint waypoint in array)
 		{
-			Debug.DrawLine(base.transform.position, waypoint.transform.position, Color.green);
+			Debug.DrawLine(transform.position, waypoint.transform.position, Color.green);
 		}
 	}
 }
