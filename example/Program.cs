@@ -109,7 +109,7 @@ public static class Program
         Image image = t.GetComponent<Image>();
         if (image != null) line += " fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture);
         Quaternion q = t.localRotation;
-        float angle = 2f * Mathf.Atan2(q.z, q.w) * 180f / (float)Math.PI;
+        float angle = 2f * Mathf.Atan2(q.z, q.w) * Mathf.Rad2Deg;
         if (Mathf.Abs(angle) > 0.01f) line += " angle " + angle.ToString("0", CultureInfo.InvariantCulture);
         Console.WriteLine(line);
         for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), depth + 1);

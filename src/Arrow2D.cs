@@ -19,7 +19,7 @@ public class Arrow2D : MonoBehaviour
 			// Both headings are in degrees on the ground plane, measured from +X. DeltaAngle gives
 			// the signed difference in the range -180 to 180. With the camera looking along +X and
 			// the target along +Z, the arrow turns 90.
-			float z = Mathf.DeltaAngle(57.29578f * Mathf.Atan2(forward.z, forward.x), 57.29578f * Mathf.Atan2(vector.z, vector.x));
+			float z = Mathf.DeltaAngle(Mathf.Rad2Deg * Mathf.Atan2(forward.z, forward.x), Mathf.Rad2Deg * Mathf.Atan2(vector.z, vector.x));
 			transform.localEulerAngles = new Vector3(0f, 0f, z);
 		}
 	}

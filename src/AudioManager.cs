@@ -40,7 +40,7 @@ public class AudioManager : MonoBehaviour
 		musicSource.maxDistance = 3000f;
 		musicSource.minDistance = 2000f;
 		musicSource.rolloffMode = AudioRolloffMode.Linear;
-		audioSources = new AudioSource[3];
+		audioSources = new AudioSource[MaxAudioSources];
 		for (int i = 0; i < audioSources.Length; i++)
 		{
 			audioSources[i] = gameObject.AddComponent<AudioSource>();
@@ -56,8 +56,7 @@ public class AudioManager : MonoBehaviour
 		if (audioClips == null)
 		{
 			audioClips = new Dictionary<string, AudioClip>();
-			AudioClip[] array = Resources.LoadAll<AudioClip>("Sounds/");
-			foreach (AudioClip audioClip in array)
+			foreach (AudioClip audioClip in Resources.LoadAll<AudioClip>("Sounds/"))
 			{
 				audioClips[audioClip.name] = audioClip;
 			}
@@ -66,8 +65,7 @@ public class AudioManager : MonoBehaviour
 
 	private AudioSource GetFreeAudioSource()
 	{
-		AudioSource[] array = audioSources;
-		foreach (AudioSource audioSource in array)
+		foreach (AudioSource audioSource in audioSources)
 		{
 			if (!audioSource.isPlaying)
 			{

@@ -35,9 +35,9 @@ public class Bar : MonoBehaviour
 	public void SetBarRange(int maxValue, int startValue, int maxAvailableValue)
 	{
 		// With maxValue 5, each step is 0.2, so a Value of 3 fills 0.6 of the bar.
-		stepSize = 1f / (float)maxValue;
-		availableImage.fillAmount = (float)maxAvailableValue * stepSize;
-		fillImage.fillAmount = (float)startValue * stepSize;
+		stepSize = 1f / maxValue;
+		availableImage.fillAmount = maxAvailableValue * stepSize;
+		fillImage.fillAmount = startValue * stepSize;
 	}
 
 	public void ShowBuyButton(bool show = true)

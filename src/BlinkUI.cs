@@ -26,8 +26,7 @@ public class BlinkUI : MonoBehaviour
 				nextToggleTime = Time.time + blinkDelay;
 				return;
 			}
-			MaskableGraphic[] array = blinkingUiComponents;
-			foreach (MaskableGraphic maskableGraphic in array)
+			foreach (MaskableGraphic maskableGraphic in blinkingUiComponents)
 			{
 				maskableGraphic.enabled = true;
 			}
@@ -48,8 +47,7 @@ public class BlinkUI : MonoBehaviour
 		{
 			return;
 		}
-		MaskableGraphic[] array = blinkingUiComponents;
-		foreach (MaskableGraphic maskableGraphic in array)
+		foreach (MaskableGraphic maskableGraphic in blinkingUiComponents)
 		{
 			// Each graphic flips its own state, so graphics that started out of step stay out of
 			// step.

@@ -13,8 +13,7 @@ public class EmergencyBrakesTrigger : MonoBehaviour
 			col.attachedRigidbody.velocity = Vector3.zero;
 			Rigidbody attachedRigidbody = col.attachedRigidbody;
 			attachedRigidbody.transform.position -= Vector3.forward * 0.5f;
-			WheelCollider[] componentsInChildren = attachedRigidbody.GetComponentsInChildren<WheelCollider>();
-			foreach (WheelCollider wheelCollider in componentsInChildren)
+			foreach (WheelCollider wheelCollider in attachedRigidbody.GetComponentsInChildren<WheelCollider>())
 			{
 				wheelCollider.motorTorque = 0f;
 			}

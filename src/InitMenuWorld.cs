@@ -10,8 +10,7 @@ public class InitMenuWorld : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		GameObject[] array = objects;
-		foreach (GameObject original in array)
+		foreach (GameObject original in objects)
 		{
 			Object.Instantiate(original);
 		}

@@ -19,8 +19,7 @@ public class Waypoint : MonoBehaviour
 
 	private void OnDrawGizmos()
 	{
-		Waypoint[] array = neighbours;
-		foreach (Waypoint waypoint in array)
+		foreach (Waypoint waypoint in neighbours)
 		{
 			Debug.DrawLine(transform.position, waypoint.transform.position, Color.green);
 		}
