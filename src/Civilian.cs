@@ -100,12 +100,12 @@ public class Civilian : MonoBehaviour
 	{
 		// The offset is flattened onto the ground plane, so height differences never tilt the
 		// pedestrian or move it up or down.
-		Vector3 vector = Vector3.ProjectOnPlane(destination - transform.position, Vector3.up);
-		transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(vector), Time.deltaTime * 5f);
+		Vector3 offset = Vector3.ProjectOnPlane(destination - transform.position, Vector3.up);
+		transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(offset), Time.deltaTime * 5f);
 		// The step is clamped to the remaining distance, so the pedestrian stops on the
 		// destination instead of overshooting it.
-		float d = Mathf.Min(vector.magnitude, Time.deltaTime * moveSpeed);
-		transform.position += vector.normalized * d;
+		float step = Mathf.Min(offset.magnitude, Time.deltaTime * moveSpeed);
+		transform.position += offset.normalized * step;
 	}
 
 	private void EnableCollider()
@@ -136,15 +136,15 @@ public class Civilian : MonoBehaviour
 		// The constructor normalizes the direction. The second cast starts 10 units out along it
 		// and points back toward the pedestrian, so it hits the outside of the taxi.
 		Ray ray = new Ray(transform.position + Vector3.up * 0.5f, position - transform.position + Vector3.up * 0.5f);
-		RaycastHit[] array = Physics.RaycastAll(ray.origin + ray.direction * 10f, transform.position - position, 10f);
-		for (int i = 0; i < array.Length; i++)
+		RaycastHit[] hits = Physics.RaycastAll(ray.origin + ray.direction * 10f, transform.position - position, 10f);
+		for (int i = 0; i < hits.Length; i++)
 		{
-			RaycastHit raycastHit = array[i];
-			if (raycastHit.transform.root.CompareTag("Player"))
+			RaycastHit hit = hits[i];
+			if (hit.transform.root.CompareTag("Player"))
 			{
 				// The pedestrian is placed 0.5 units beyond the taxi's surface, on the destination
 				// side, at the destination's height.
-				transform.position = raycastHit.point + ray.direction * 0.5f;
+				transform.position = hit.point + ray.direction * 0.5f;
 				transform.position = new Vector3(transform.position.x, position.y, transform.position.z);
 				break;
 			}

@@ -71,39 +71,39 @@ public class CivilianCar : MonoBehaviour
 			Debug.LogError("ERROR", gameObject);
 			Debug.Break();
 		}
-		Vector3 forward = currentWaypoint.transform.position - transform.position;
+		Vector3 toWaypoint = currentWaypoint.transform.position - transform.position;
 		// The angle is unsigned and capped at maxSteering. The dot product with right gives it a
 		// sign, negative for a left turn.
-		float value = Mathf.Min(Vector3.Angle(transform.forward, forward), maxSteering);
-		if (Vector3.Dot(transform.right, forward) < 0f)
+		float angle = Mathf.Min(Vector3.Angle(transform.forward, toWaypoint), maxSteering);
+		if (Vector3.Dot(transform.right, toWaypoint) < 0f)
 		{
-			value *= -1f;
+			angle *= -1f;
 		}
-		Steer(value);
+		Steer(angle);
 		// With a maxSpeed of 40, the target is 10 in a brake zone, 20 behind an obstacle, 5 with
 		// both, and 0 inside stopRange.
-		float num = maxSpeed;
+		float targetSpeed = maxSpeed;
 		if (inBrakeZone)
 		{
-			num *= 0.25f;
+			targetSpeed *= 0.25f;
 		}
 		if (inDangerous)
 		{
-			num *= 0.5f;
+			targetSpeed *= 0.5f;
 		}
 		if (inStopRange)
 		{
-			num = 0f;
+			targetSpeed = 0f;
 		}
-		float magnitude = rb.velocity.magnitude;
+		float speed = rb.velocity.magnitude;
 		// Hysteresis: the car accelerates below the target, brakes above 1.2 times the target, and
 		// coasts in between, so it doesn't alternate motor and brake every step.
-		if (magnitude < num)
+		if (speed < targetSpeed)
 		{
 			Accelerate(motor);
 			Brake(0f);
 		}
-		else if (magnitude > num * 1.2f)
+		else if (speed > targetSpeed * 1.2f)
 		{
 			Accelerate(0f);
 			Brake(brake);
@@ -179,10 +179,10 @@ public class CivilianCar : MonoBehaviour
 
 	private void OnTriggerEnter(Collider other)
 	{
-		Waypoint component = other.GetComponent<Waypoint>();
+		Waypoint waypoint = other.GetComponent<Waypoint>();
 		// Only the waypoint the car is heading for advances it. Passing through other waypoints
 		// changes nothing.
-		if (component != null && component == currentWaypoint)
+		if (waypoint != null && waypoint == currentWaypoint)
 		{
 			currentWaypoint = currentWaypoint.GetRandomNeigbour();
 			if (currentWaypoint == null)

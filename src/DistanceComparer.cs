@@ -15,14 +15,14 @@ public class DistanceComparer : IComparer<Transform>
 
 	public int Compare(Transform x, Transform y)
 	{
-		float num = Vector3.SqrMagnitude(x.position - position);
-		float num2 = Vector3.SqrMagnitude(y.position - position);
+		float sqrDistanceX = Vector3.SqrMagnitude(x.position - position);
+		float sqrDistanceY = Vector3.SqrMagnitude(y.position - position);
 		// Distances that differ by less than Epsilon count as equal.
-		if (Mathf.Abs(num - num2) < Mathf.Epsilon)
+		if (Mathf.Abs(sqrDistanceX - sqrDistanceY) < Mathf.Epsilon)
 		{
 			return 0;
 		}
-		if (num <= num2)
+		if (sqrDistanceX <= sqrDistanceY)
 		{
 			return -1;
 		}

@@ -11,32 +11,32 @@ public static class EventManager
 
 	public static void StartListening(string eventName, UnityAction listener)
 	{
-		if (eventDictionary.TryGetValue(eventName, out var value))
+		if (eventDictionary.TryGetValue(eventName, out var unityEvent))
 		{
-			value.AddListener(listener);
+			unityEvent.AddListener(listener);
 			return;
 		}
-		value = new UnityEvent();
-		value.AddListener(listener);
-		eventDictionary.Add(eventName, value);
+		unityEvent = new UnityEvent();
+		unityEvent.AddListener(listener);
+		eventDictionary.Add(eventName, unityEvent);
 	}
 
 	public static void StopListening(string eventName, UnityAction listener)
 	{
-		if (eventDictionary.TryGetValue(eventName, out var value))
+		if (eventDictionary.TryGetValue(eventName, out var unityEvent))
 		{
 			// Stopping an unknown event does nothing. The emptied UnityEvent stays in the
 			// dictionary.
-			value.RemoveListener(listener);
+			unityEvent.RemoveListener(listener);
 		}
 	}
 
 	public static void TriggerEvent(string eventName)
 	{
 		// Triggering an event that has no listeners does nothing.
-		if (eventDictionary.TryGetValue(eventName, out var value))
+		if (eventDictionary.TryGetValue(eventName, out var unityEvent))
 		{
-			value.Invoke();
+			unityEvent.Invoke();
 		}
 	}
 

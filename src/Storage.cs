@@ -185,18 +185,18 @@ public class Storage : MonoBehaviour {
         }
     }
 
-    public void Upgrade(int param)
+    public void Upgrade(int slot)
     {
         int index = PlayerPrefs.GetInt("TaxiIndex", 0);
         // The default here is 0 while UpdateShop falls back to the car's minimum; Start writes the
         // key first, so both normally see the stored level.
-        int value = PlayerPrefs.GetInt("Upgrade " + index + " " + param, 0);
-        int price = upgradePrices[param].prices[value];
+        int value = PlayerPrefs.GetInt("Upgrade " + index + " " + slot, 0);
+        int price = upgradePrices[slot].prices[value];
         //Денег хватает?
         if (GameManager.Money >= price)
         {
             GameManager.Money -= price;
-            PlayerPrefs.SetInt("Upgrade " + index + " " + param, value + 1);
+            PlayerPrefs.SetInt("Upgrade " + index + " " + slot, value + 1);
             AudioManager.PlaySound("Buy");
             UpdateShop();
             GBNHZshow.Instance.Show("upgrade");

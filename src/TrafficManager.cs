@@ -52,12 +52,12 @@ public class TrafficManager : MonoBehaviour
 	{
 		if (carsParent == null)
 		{
-			GameObject gameObject = GameObject.Find("Civilian Cars");
-			if (gameObject == null)
+			GameObject carsParentObject = GameObject.Find("Civilian Cars");
+			if (carsParentObject == null)
 			{
-				gameObject = new GameObject("Civilian Cars");
+				carsParentObject = new GameObject("Civilian Cars");
 			}
-			carsParent = gameObject.transform;
+			carsParent = carsParentObject.transform;
 		}
 		carsParentNameOriginal = carsParent.name;
 		waypoints = new Waypoint[waypointContainer.childCount];
@@ -97,20 +97,19 @@ public class TrafficManager : MonoBehaviour
 			}
 			player = GameObject.FindGameObjectWithTag("Player").transform;
 		}
-		float num = removeCarsRadius * removeCarsRadius;
+		float sqrRemoveRadius = removeCarsRadius * removeCarsRadius;
 		// The loop runs backward because RemoveAt shifts the later entries.
-		for (int num2 = civCars.Count - 1; num2 >= 0; num2--)
+		for (int i = civCars.Count - 1; i >= 0; i--)
 		{
-			Vector3 vector = civCars[num2].transform.position - player.position;
-			if (vector.sqrMagnitude > num)
+			if ((civCars[i].transform.position - player.position).sqrMagnitude > sqrRemoveRadius)
 			{
-				Object.Destroy(civCars[num2]);
-				civCars.RemoveAt(num2);
+				Object.Destroy(civCars[i]);
+				civCars.RemoveAt(i);
 			}
-			else if (civCars[num2].transform.up.y < 0f)
+			else if (civCars[i].transform.up.y < 0f)
 			{
-				Object.Destroy(civCars[num2], 5f);
-				civCars.RemoveAt(num2);
+				Object.Destroy(civCars[i], 5f);
+				civCars.RemoveAt(i);
 			}
 		}
 	}
@@ -135,38 +134,34 @@ public class TrafficManager : MonoBehaviour
 		// Squared radii avoid square roots. With the defaults, candidates lie between 2500 and
 		// 40000 squared units away. This is inside the removal radius, so a new car is not cleared
 		// right away.
-		float num = minSpawnRadius * minSpawnRadius;
-		float num2 = removeCarsRadius * removeCarsRadius;
-		float num3 = 0f;
-		List<Waypoint> list = new List<Waypoint>();
-		Waypoint[] array = waypoints;
-		Vector3 vector;
-		foreach (Waypoint waypoint in array)
+		float sqrMinSpawnRadius = minSpawnRadius * minSpawnRadius;
+		float sqrRemoveRadius = removeCarsRadius * removeCarsRadius;
+		List<Waypoint> candidates = new List<Waypoint>();
+		foreach (Waypoint waypoint in waypoints)
 		{
-			vector = waypoint.transform.position - player.position;
-			num3 = vector.sqrMagnitude;
-			if (num3 < num2 && num3 > num && !usedWPs.Contains(waypoint))
+			float sqrDistance = (waypoint.transform.position - player.position).sqrMagnitude;
+			if (sqrDistance < sqrRemoveRadius && sqrDistance > sqrMinSpawnRadius && !usedWPs.Contains(waypoint))
 			{
-				list.Add(waypoint);
+				candidates.Add(waypoint);
 			}
 		}
-		if (list.Count < 1)
+		if (candidates.Count < 1)
 		{
 			return;
 		}
-		Waypoint waypoint2 = list[Random.Range(0, list.Count)];
-		usedWPs.Add(waypoint2);
-		GameObject gameObject = Object.Instantiate(civilianCarPrefabs[Random.Range(0, civilianCarPrefabs.Length)]);
-		civCars.Add(gameObject);
-		CivilianCar component = gameObject.GetComponent<CivilianCar>();
-		component.currentWaypoint = waypoint2;
-		waypoint2 = component.currentWaypoint.GetRandomNeigbour();
+		Waypoint target = candidates[Random.Range(0, candidates.Count)];
+		usedWPs.Add(target);
+		GameObject car = Object.Instantiate(civilianCarPrefabs[Random.Range(0, civilianCarPrefabs.Length)]);
+		civCars.Add(car);
+		CivilianCar civilianCar = car.GetComponent<CivilianCar>();
+		civilianCar.currentWaypoint = target;
+		target = civilianCar.currentWaypoint.GetRandomNeigbour();
 		// The car faces a random neighbour and is placed halfway along that link. Its target then
 		// becomes the neighbour.
-		gameObject.transform.rotation = Quaternion.LookRotation(waypoint2.transform.position - component.currentWaypoint.transform.position);
-		gameObject.transform.position = component.currentWaypoint.transform.position + gameObject.transform.forward * Vector3.Distance(component.currentWaypoint.transform.position, waypoint2.transform.position) * 0.5f;
-		component.currentWaypoint = waypoint2;
-		gameObject.transform.SetParent(carsParent);
+		car.transform.rotation = Quaternion.LookRotation(target.transform.position - civilianCar.currentWaypoint.transform.position);
+		car.transform.position = civilianCar.currentWaypoint.transform.position + car.transform.forward * Vector3.Distance(civilianCar.currentWaypoint.transform.position, target.transform.position) * 0.5f;
+		civilianCar.currentWaypoint = target;
+		car.transform.SetParent(carsParent);
 		// The parent's name shows the live car count for inspection in the editor.
 		carsParent.name = carsParentNameOriginal + " (" + civCars.Count + ")";
 	}
